@@ -123,5 +123,37 @@ namespace Sollevex.Tests
             Assert.Equal(9, Person.Age);
             Assert.Equal("item", Person.Name);
         }
+
+        [Fact]
+        public void CHashCopyByPrefixWritesUnderTheTargetsOwnCasing()
+        {
+            CHash Target = new CHash("name=old");
+            new CHash("p_Name=new").CopyByPrefix("p_", ref Target);
+            Assert.Single(Target);
+            Assert.Equal("new", Target["name"]);
+        }
+
+        [Fact]
+        public void IHashUniteWithMergesAnotherRecord()
+        {
+            IHash Record = new IHash();
+            Record["Name"] = "kept";
+            IHash Other = new IHash();
+            Other["Name"] = "lost";
+            Other["Age"] = 4;
+            Record.UniteWith(Other);
+            Assert.Equal("kept", Record["Name"]);
+            Assert.Equal(4, Record["Age"]);
+        }
+
+        [Fact]
+        public void IHashTransformReadsTheQueryUnderTheUnderscoreName()
+        {
+            HttpContext Context = Web.Request("_Age=5&Name=query");
+            Context.Items["_Name"] = "item";
+            Person Person = (Person)new IHash().Transform(typeof(Person));
+            Assert.Equal(5, Person.Age);
+            Assert.Equal("item", Person.Name);
+        }
     }
 }

@@ -187,15 +187,14 @@ namespace Sollevex.Data
                 {
                     if (EntryKey.StartsWith(Prefix))
                     {
-                        // The match ignores case, but the write below uses the stripped name as
-                        // spelled here.
+                        // The match ignores case, and the write goes to the key as the target stores it.
                         if (Hash.ContainsKey(EntryKey.Replace(Prefix, ""), true) == string.Empty)
                         {
                             Hash.Add(EntryKey.Replace(Prefix, ""), this[EntryKey]);
                         }
                         else
                         {
-                            Hash[EntryKey.Replace(Prefix, "")] = this[EntryKey];
+                            Hash[Hash.ContainsKey(EntryKey.Replace(Prefix, ""), true)] = this[EntryKey];
                         }
                     }
                 }

@@ -127,10 +127,7 @@ namespace Sollevex.Data
 						}
 						else
 						{
-							// The check uses the plain field name but the read uses the "_" name,
-							// so the query branch is taken only when the plain name is present
-							// there.
-							if (ib.ContainsKey(fi.Name))
+							if (ib.ContainsKey("_" + fi.Name))
 							{
 								fi.SetValue(result, Base.ToInt(ib["_" + fi.Name]));
 							}
@@ -147,7 +144,7 @@ namespace Sollevex.Data
 						}
 						else
 						{
-							if (ib.ContainsKey(fi.Name))
+							if (ib.ContainsKey("_" + fi.Name))
 							{
 								fi.SetValue(result, Base.ToLong(ib["_" + fi.Name]));
 							}
@@ -164,7 +161,7 @@ namespace Sollevex.Data
 						}
 						else
 						{
-							if (ib.ContainsKey(fi.Name))
+							if (ib.ContainsKey("_" + fi.Name))
 							{
 								fi.SetValue(result, Base.ToString(ib["_" + fi.Name]));
 							}
@@ -181,7 +178,7 @@ namespace Sollevex.Data
 						}
 						else
 						{
-							if (ib.ContainsKey(fi.Name))
+							if (ib.ContainsKey("_" + fi.Name))
 							{
 								fi.SetValue(result, Base.ToDateTime(ib["_" + fi.Name]));
 							}
@@ -198,7 +195,7 @@ namespace Sollevex.Data
 						}
 						else
 						{
-							if (ib.ContainsKey(fi.Name))
+							if (ib.ContainsKey("_" + fi.Name))
 							{
 								fi.SetValue(result, Base.ToBool(ib["_" + fi.Name]));
 							}
@@ -225,7 +222,7 @@ namespace Sollevex.Data
 			// ignored.
 			if (Hash != null)
 			{
-				foreach (string key in Hash)
+				foreach (string key in Hash.Keys)
 				{
 					if (!this.ContainsKey(key))
 					{
