@@ -187,7 +187,8 @@ namespace Sollevex.Data
                 {
                     if (EntryKey.StartsWith(Prefix))
                     {
-                        // The match ignores case, and the write goes to the key as the target stores it.
+                        // The match ignores case, and the write goes to the key as the target
+                        // stores it.
                         if (Hash.ContainsKey(EntryKey.Replace(Prefix, ""), true) == string.Empty)
                         {
                             Hash.Add(EntryKey.Replace(Prefix, ""), this[EntryKey]);

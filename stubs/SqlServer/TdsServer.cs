@@ -340,7 +340,7 @@ namespace SqlServer
                     Tables.Add(Table);
                 }
                 bool Identity = (bool)Column["IsAutoIncrement"];
-                Types[i] = Kind(Reader.GetFieldType(i));
+                Types[i] = KindOf(Reader.GetFieldType(i));
                 Nullable[i] = (bool)Column["AllowDBNull"];
                 W.Write(0);
                 W.Write((ushort)((Nullable[i] ? 0x0001 : 0) | (Identity ? 0x0010 : string.IsNullOrEmpty(Table) ? 0 : 0x0004)));
@@ -385,7 +385,7 @@ namespace SqlServer
         /// <summary>
         /// The TDS type a column is sent as: int, bigint, bit, float, datetime, else nvarchar(4000).
         /// </summary>
-        private static TypeCode Kind(Type ColumnType)
+        private static TypeCode KindOf(Type ColumnType)
         {
             switch (Type.GetTypeCode(ColumnType))
             {
