@@ -95,7 +95,9 @@ namespace Sollevex.Tests
             Assert.Equal("<a disabled>N30</a>", Lines[Lines.Length - 1]);
 
             Table.ToPagesHTML(CTable.PageMode.AjaxSimple, "go({0})", null, null, null, null, null);
-            Assert.Equal("上一页" + Environment.NewLine + "{0}" + Environment.NewLine + "下一页" + Environment.NewLine, Table.PagesHTML);
+            Assert.Equal("上一页" + Environment.NewLine + "30" + Environment.NewLine + "下一页" + Environment.NewLine, Table.PagesHTML);
+            Table.ToPagesHTML(CTable.PageMode.Ajax, "go({0})", null, null, null, null, null);
+            Assert.Contains(Environment.NewLine + "29" + Environment.NewLine + "30" + Environment.NewLine, Table.PagesHTML);
         }
 
         [Fact]
@@ -130,6 +132,8 @@ namespace Sollevex.Tests
             Assert.Contains("<a href=\"/list.aspx?PageId=11\">11</a>", Table.PagesHTML);
             Assert.Contains("[12]", Table.PagesHTML);
             Assert.Contains("<a {State}>N</a>".Replace("{State}", "disabled"), Table.PagesHTML);
+            Table.ToPagesHTML(ITable.PageMode.Link, "PageId", null, null, null, null, null);
+            Assert.Contains(Environment.NewLine + "11" + Environment.NewLine + "12" + Environment.NewLine, Table.PagesHTML);
         }
     }
 }

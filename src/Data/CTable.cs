@@ -132,8 +132,9 @@ namespace Sollevex.Data
             get
             {
                 // Once ToPagesList has stored _PageCount, that value wins and later RecordCount
-                // changes no longer apply. Otherwise 25 records at size 12 give 3 pages.
-                return this._PageCount > 0 ? this._PageCount : (int)Math.Ceiling((double)this._RecordCount / (double)this._PageSize);
+                // changes no longer apply. Otherwise 25 records at size 12 give 3 pages, and a
+                // size never set counts as 12, as ToPagesList takes it.
+                return this._PageCount > 0 ? this._PageCount : (int)Math.Ceiling((double)this._RecordCount / (double)(this._PageSize > 0 ? this._PageSize : 12));
             }
         }
         public int RecordCount
@@ -334,7 +335,7 @@ namespace Sollevex.Data
                     {
                         if (Pages[i] == this._PageId)
                         {
-                            string S = !Base.IsNull(Selected) ? Selected : "{0}";
+                            string S = !Base.IsNull(Selected) ? Selected : "{PageId}";
                             S = Regex.Replace(S, "{PageId}", Pages[i].ToString(),RegexOptions.IgnoreCase);
                             S = Regex.Replace(S, "{PageCount}", _PageCount.ToString(), RegexOptions.IgnoreCase);
                             if (Mode == PageMode.LinkSimple || Mode == PageMode.Link)
@@ -351,7 +352,7 @@ namespace Sollevex.Data
                         {
                             if (Mode == PageMode.Link || Mode == PageMode.Ajax)
                             {
-                                string I = !Base.IsNull(Item) ? Item : "{0}";
+                                string I = !Base.IsNull(Item) ? Item : "{PageId}";
                                 I = Regex.Replace(I, "{PageId}", Pages[i].ToString(), RegexOptions.IgnoreCase);
                                 if (Mode == PageMode.LinkSimple || Mode == PageMode.Link)
                                 {

@@ -106,9 +106,8 @@ namespace Sollevex.Data
 			get
 			{
 				// Until set or computed, the count is the rounded-up record count over page size,
-				// e.g. 25 records at 12 per page gives 3 pages; with a zero page size this
-				// division is by zero.
-				return _PageCount > 0 ? _PageCount : (int)Math.Ceiling((double)_RecordCount / (double)_PageSize);
+				// e.g. 25 records at 12 per page gives 3 pages; a page size never set counts as 12.
+				return _PageCount > 0 ? _PageCount : (int)Math.Ceiling((double)_RecordCount / (double)(_PageSize > 0 ? _PageSize : 12));
 			}
 		}
 
@@ -286,7 +285,7 @@ namespace Sollevex.Data
 					}
 					else if (ipListPages[i] == _PageId)
 					{
-						string isSelected = !Base.IsNull(Selected) ? Selected : "{0}";
+						string isSelected = !Base.IsNull(Selected) ? Selected : "{PageId}";
 						isSelected = Regex.Replace(isSelected, "{PageId}", ipListPages[i].ToString(), RegexOptions.IgnoreCase);
 						isSelected = Regex.Replace(isSelected, "{PageCount}", _PageCount.ToString(), RegexOptions.IgnoreCase);
 						isSelected = Regex.Replace(isSelected, "{Url}", Current.FilterUrl(isParam,ipListPages[i].ToString()), RegexOptions.IgnoreCase);
@@ -296,7 +295,7 @@ namespace Sollevex.Data
 					{
 						if (Mode == PageMode.Link || Mode == PageMode.Ajax)
 						{
-							string isItem = !Base.IsNull(Item) ? Item : "{0}";
+							string isItem = !Base.IsNull(Item) ? Item : "{PageId}";
 							isItem = Regex.Replace(isItem, "{PageId}", ipListPages[i].ToString(), RegexOptions.IgnoreCase);
 							isItem = Regex.Replace(isItem, "{Url}", Current.FilterUrl(isParam,ipListPages[i].ToString()), RegexOptions.IgnoreCase);
 							isbHtml.AppendLine(isItem);
