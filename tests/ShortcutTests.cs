@@ -146,6 +146,7 @@ namespace Sollevex.Tests
             string Table = Db.People("Updated", "'a', 1", "'b', 2", "'c', 3");
             Assert.Equal(1, CShortcut.Update(Db.ConnectionString, Sql, Table, new CHash("id", "2", "Name", "B", "Age", "20")));
             Assert.Equal(2, CShortcut.Update(Db.ConnectionString, Sql, Table, new CHash("Age", 0), true, "[Age]<>20"));
+            Assert.Throws<FormatException>(() => CShortcut.Update(Db.ConnectionString, Sql, Table, new CHash("Id", "1", "Age", "x")));
             CTable List;
             CShortcut.List(Db.ConnectionString, Sql, Table, out List, "Name, Age", true, "Id asc");
             Assert.Equal("a0B20c0", List[0].GetString("Name") + List[0].GetInt("Age") + List[1].GetString("Name") + List[1].GetInt("Age") + List[2].GetString("Name") + List[2].GetInt("Age"));

@@ -984,6 +984,8 @@ namespace Sollevex.Data
 					catch
 					{
 						ChangeResult = false;
+						// A blank value becomes DBNull; a value that does not convert is an error.
+						if (!Base.IsNull(Value)) throw;
 						return DBNull.Value;
 					}
 				}
