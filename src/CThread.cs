@@ -40,9 +40,15 @@ namespace Sollevex {
         public void Start() {
             // The token is copied into a new identity so the worker thread impersonates the
             // caller's account instead of running as the process identity.
-            WindowsIdentity win = new WindowsIdentity(this.Identity.Token);
-            win.Impersonate();
-            if (this.MainCallBack != null) this.MainCallBack.Invoke(this);
+            // An exception from the callback is kept in StandardError instead of ending the process.
+            using (WindowsIdentity win = new WindowsIdentity(this.Identity.Token))
+            using (win.Impersonate()) {
+                try {
+                    if (this.MainCallBack != null) this.MainCallBack.Invoke(this);
+                } catch (Exception Error) {
+                    this.StandardError = Error;
+                }
+            }
         }
         
 

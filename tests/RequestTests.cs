@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using Sollevex.Data;
 using Xunit;
@@ -33,6 +34,11 @@ namespace Sollevex.Tests
             Assert.Same(Context, Thread.Contexts);
             Assert.Same(Context.Session, Thread.Sessions);
             Assert.NotNull(Thread.Identity);
+            Assert.Null(Thread.StandardError);
+
+            var Failing = new CThread("failing", s => { throw new InvalidOperationException("stop"); });
+            Failing.MainThread.Join();
+            Assert.Equal("stop", Failing.StandardError.Message);
         }
 
         [Fact]
