@@ -189,13 +189,14 @@ namespace Sollevex.Data
                     {
                         // The match ignores case, and the write goes to the key as the target
                         // stores it.
-                        if (Hash.ContainsKey(EntryKey.Replace(Prefix, ""), true) == string.Empty)
+                        string TargetKey = Hash.ContainsKey(EntryKey.Replace(Prefix, ""), true);
+                        if (TargetKey == string.Empty)
                         {
                             Hash.Add(EntryKey.Replace(Prefix, ""), this[EntryKey]);
                         }
                         else
                         {
-                            Hash[Hash.ContainsKey(EntryKey.Replace(Prefix, ""), true)] = this[EntryKey];
+                            Hash[TargetKey] = this[EntryKey];
                         }
                     }
                 }
