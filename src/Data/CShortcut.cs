@@ -45,11 +45,11 @@ namespace Sollevex.Data
 			switch (DataType)
 			{
 				case ProviderType.Sql:
-					SqlProvider OleSql = new SqlProvider(ConnectionString);
-					Columns = OleSql.GetSchemaTable(TableName);
+					SqlProvider Sql = new SqlProvider(ConnectionString);
+					Columns = Sql.GetSchemaTable(TableName);
 					QuerySql = GetSelectSql(DataType, TableName, Columns, FieldName, IsAnd, ParameterStrings);
-					OleSql.RunText(QuerySql, out Value);
-					OleSql.Dispose();
+					Sql.RunText(QuerySql, out Value);
+					Sql.Dispose();
 					break;
 				default:
 					OleProvider Ole = new OleProvider(ConnectionString);
@@ -83,11 +83,11 @@ namespace Sollevex.Data
 			switch (DataType)
 			{
 				case ProviderType.Sql:
-					SqlProvider OleSql = new SqlProvider(ConnectionString);
-					Columns = OleSql.GetSchemaTable(TableName);
+					SqlProvider Sql = new SqlProvider(ConnectionString);
+					Columns = Sql.GetSchemaTable(TableName);
 					QuerySql = GetSelectSql(DataType, TableName, Columns, FieldName, IsAnd, QueryHash, new CHash(), out SqlParameters);
-					OleSql.RunText(QuerySql, (System.Data.SqlClient.SqlParameter[])SqlParameters.ToArray(typeof(System.Data.SqlClient.SqlParameter)), out Value);
-					OleSql.Dispose();
+					Sql.RunText(QuerySql, (System.Data.SqlClient.SqlParameter[])SqlParameters.ToArray(typeof(System.Data.SqlClient.SqlParameter)), out Value);
+					Sql.Dispose();
 					break;
 				default:
 					OleProvider Ole = new OleProvider(ConnectionString);
@@ -120,11 +120,11 @@ namespace Sollevex.Data
 			switch (DataType)
 			{
 				case ProviderType.Sql:
-					SqlProvider OleSql = new SqlProvider(ConnectionString);
-					Columns = OleSql.GetSchemaTable(TableName);
+					SqlProvider Sql = new SqlProvider(ConnectionString);
+					Columns = Sql.GetSchemaTable(TableName);
 					QuerySql = GetSelectSql(DataType, TableName, Columns, Base.IsNull(FieldName) ? "*" : FieldName.Trim(), IsAnd, ParameterStrings);
-					OleSql.RunText(QuerySql, out ReturnHash);
-					OleSql.Dispose();
+					Sql.RunText(QuerySql, out ReturnHash);
+					Sql.Dispose();
 					break;
 				default:
 					OleProvider Ole = new OleProvider(ConnectionString);
@@ -158,11 +158,11 @@ namespace Sollevex.Data
 			switch (DataType)
 			{
 				case ProviderType.Sql:
-					SqlProvider OleSql = new SqlProvider(ConnectionString);
-					Columns = OleSql.GetSchemaTable(TableName);
+					SqlProvider Sql = new SqlProvider(ConnectionString);
+					Columns = Sql.GetSchemaTable(TableName);
 					QuerySql = GetSelectSql(DataType, TableName, Columns, Base.IsNull(FieldName) ? "*" : FieldName.Trim(), IsAnd, QueryHash, new CHash(), out SqlParameters);
-					OleSql.RunText(QuerySql, (System.Data.SqlClient.SqlParameter[])SqlParameters.ToArray(typeof(System.Data.SqlClient.SqlParameter)), out ReturnHash);
-					OleSql.Dispose();
+					Sql.RunText(QuerySql, (System.Data.SqlClient.SqlParameter[])SqlParameters.ToArray(typeof(System.Data.SqlClient.SqlParameter)), out ReturnHash);
+					Sql.Dispose();
 					break;
 				default:
 					OleProvider Ole = new OleProvider(ConnectionString);
@@ -194,11 +194,11 @@ namespace Sollevex.Data
 			switch (DataType)
 			{
 				case ProviderType.Sql:
-					SqlProvider OleSql = new SqlProvider(ConnectionString);
-					Columns = OleSql.GetSchemaTable(TableName);
+					SqlProvider Sql = new SqlProvider(ConnectionString);
+					Columns = Sql.GetSchemaTable(TableName);
 					QuerySql = GetSelectSql(DataType, TableName, Columns, Base.IsNull(FieldName) ? "*" : FieldName.Trim(), IsAnd, ParameterStrings);
-					OleSql.RunText(QuerySql, out ReturnDataSet);
-					OleSql.Dispose();
+					Sql.RunText(QuerySql, out ReturnDataSet);
+					Sql.Dispose();
 					break;
 				default:
 					OleProvider Ole = new OleProvider(ConnectionString);
@@ -229,11 +229,11 @@ namespace Sollevex.Data
 			switch (DataType)
 			{
 				case ProviderType.Sql:
-					SqlProvider OleSql = new SqlProvider(ConnectionString);
-					Columns = OleSql.GetSchemaTable(TableName);
+					SqlProvider Sql = new SqlProvider(ConnectionString);
+					Columns = Sql.GetSchemaTable(TableName);
 					QuerySql = GetSelectSql(DataType, TableName, Columns, Base.IsNull(FieldName) ? "*" : FieldName.Trim(), IsAnd, ParameterStrings);
-					OleSql.RunText(QuerySql, out ReturnTable);
-					OleSql.Dispose();
+					Sql.RunText(QuerySql, out ReturnTable);
+					Sql.Dispose();
 					break;
 				default:
 					OleProvider Ole = new OleProvider(ConnectionString);
@@ -266,12 +266,12 @@ namespace Sollevex.Data
 			switch (DataType)
 			{
 				case ProviderType.Sql:
-					SqlProvider OleSql = new SqlProvider(ConnectionString);
-					Columns = OleSql.GetSchemaTable(TableName);
+					SqlProvider Sql = new SqlProvider(ConnectionString);
+					Columns = Sql.GetSchemaTable(TableName);
 					QuerySql = GetSelectSql(DataType, TableName, Columns, Base.IsNull(FieldName) ? "*" : FieldName.Trim(), IsAnd, ParameterStrings);
 					AllCountSql = GetCountSql(DataType, TableName, Columns, IsAnd, ParameterStrings);
-					OleSql.RunText(QuerySql, AllCountSql, PageId, PageSize, out ReturnTable);
-					OleSql.Dispose();
+					Sql.RunText(QuerySql, AllCountSql, PageId, PageSize, out ReturnTable);
+					Sql.Dispose();
 					break;
 				default:
 					OleProvider Ole = new OleProvider(ConnectionString);
@@ -304,11 +304,11 @@ namespace Sollevex.Data
 			switch (DataType)
 			{
 				case ProviderType.Sql:
-					SqlProvider OleSql = new SqlProvider(ConnectionString);
-					Columns = OleSql.GetSchemaTable(TableName);
+					SqlProvider Sql = new SqlProvider(ConnectionString);
+					Columns = Sql.GetSchemaTable(TableName);
 					QuerySql = GetInsertSql(DataType, TableName, Columns, Record, out SqlParameters);
-					OleSql.RunText(QuerySql, (System.Data.SqlClient.SqlParameter[])SqlParameters.ToArray(typeof(System.Data.SqlClient.SqlParameter)), out Value);
-					OleSql.Dispose();
+					Sql.RunText(QuerySql, (System.Data.SqlClient.SqlParameter[])SqlParameters.ToArray(typeof(System.Data.SqlClient.SqlParameter)), out Value);
+					Sql.Dispose();
 					break;
 				default:
 					OleProvider Ole = new OleProvider(ConnectionString);
@@ -340,11 +340,11 @@ namespace Sollevex.Data
 			switch (DataType)
 			{
 				case ProviderType.Sql:
-					SqlProvider OleSql = new SqlProvider(ConnectionString);
-					Columns = OleSql.GetSchemaTable(TableName);
+					SqlProvider Sql = new SqlProvider(ConnectionString);
+					Columns = Sql.GetSchemaTable(TableName);
 					QuerySql = GetInsertSql(DataType, TableName, Columns, RecordHash, out SqlParameters);
-					OleSql.RunText(QuerySql, (System.Data.SqlClient.SqlParameter[])SqlParameters.ToArray(typeof(System.Data.SqlClient.SqlParameter)), out Value);
-					OleSql.Dispose();
+					Sql.RunText(QuerySql, (System.Data.SqlClient.SqlParameter[])SqlParameters.ToArray(typeof(System.Data.SqlClient.SqlParameter)), out Value);
+					Sql.Dispose();
 					break;
 				default:
 					OleProvider Ole = new OleProvider(ConnectionString);
@@ -376,11 +376,11 @@ namespace Sollevex.Data
 			switch (DataType)
 			{
 				case ProviderType.Sql:
-					SqlProvider OleSql = new SqlProvider(ConnectionString);
-					Columns = OleSql.GetSchemaTable(TableName);
+					SqlProvider Sql = new SqlProvider(ConnectionString);
+					Columns = Sql.GetSchemaTable(TableName);
 					QuerySql = GetUpdateSql(DataType, TableName, Columns, RecordHash, out SqlParameters);
-					OleSql.RunText(QuerySql, (System.Data.SqlClient.SqlParameter[])SqlParameters.ToArray(typeof(System.Data.SqlClient.SqlParameter)), out Value);
-					OleSql.Dispose();
+					Sql.RunText(QuerySql, (System.Data.SqlClient.SqlParameter[])SqlParameters.ToArray(typeof(System.Data.SqlClient.SqlParameter)), out Value);
+					Sql.Dispose();
 					break;
 				default:
 					OleProvider Ole = new OleProvider(ConnectionString);
@@ -414,11 +414,11 @@ namespace Sollevex.Data
 			switch (DataType)
 			{
 				case ProviderType.Sql:
-					SqlProvider OleSql = new SqlProvider(ConnectionString);
-					Columns = OleSql.GetSchemaTable(TableName);
+					SqlProvider Sql = new SqlProvider(ConnectionString);
+					Columns = Sql.GetSchemaTable(TableName);
 					QuerySql = GetUpdateSql(DataType, TableName, Columns, RecordHash, out SqlParameters, IsAnd, QueryStrings);
-					OleSql.RunText(QuerySql, (System.Data.SqlClient.SqlParameter[])SqlParameters.ToArray(typeof(System.Data.SqlClient.SqlParameter)), out Value);
-					OleSql.Dispose();
+					Sql.RunText(QuerySql, (System.Data.SqlClient.SqlParameter[])SqlParameters.ToArray(typeof(System.Data.SqlClient.SqlParameter)), out Value);
+					Sql.Dispose();
 					break;
 				default:
 					OleProvider Ole = new OleProvider(ConnectionString);
@@ -451,11 +451,11 @@ namespace Sollevex.Data
 			switch (DataType)
 			{
 				case ProviderType.Sql:
-					SqlProvider OleSql = new SqlProvider(ConnectionString);
-					Columns = OleSql.GetSchemaTable(TableName);
+					SqlProvider Sql = new SqlProvider(ConnectionString);
+					Columns = Sql.GetSchemaTable(TableName);
 					QuerySql = GetDeleteSql(DataType, TableName, Columns, Query, out SqlParameters);
-					OleSql.RunText(QuerySql, (System.Data.SqlClient.SqlParameter[])SqlParameters.ToArray(typeof(System.Data.SqlClient.SqlParameter)), out Value);
-					OleSql.Dispose();
+					Sql.RunText(QuerySql, (System.Data.SqlClient.SqlParameter[])SqlParameters.ToArray(typeof(System.Data.SqlClient.SqlParameter)), out Value);
+					Sql.Dispose();
 					break;
 				default:
 					OleProvider Ole = new OleProvider(ConnectionString);
@@ -487,11 +487,11 @@ namespace Sollevex.Data
 			switch (DataType)
 			{
 				case ProviderType.Sql:
-					SqlProvider OleSql = new SqlProvider(ConnectionString);
-					Columns = OleSql.GetSchemaTable(TableName);
+					SqlProvider Sql = new SqlProvider(ConnectionString);
+					Columns = Sql.GetSchemaTable(TableName);
 					QuerySql = GetDeleteSql(DataType, TableName, Columns, QueryHash, out SqlParameters);
-					OleSql.RunText(QuerySql, (System.Data.SqlClient.SqlParameter[])SqlParameters.ToArray(typeof(System.Data.SqlClient.SqlParameter)), out Value);
-					OleSql.Dispose();
+					Sql.RunText(QuerySql, (System.Data.SqlClient.SqlParameter[])SqlParameters.ToArray(typeof(System.Data.SqlClient.SqlParameter)), out Value);
+					Sql.Dispose();
 					break;
 				default:
 					OleProvider Ole = new OleProvider(ConnectionString);
@@ -522,10 +522,10 @@ namespace Sollevex.Data
 			switch (DataType)
 			{
 				case ProviderType.Sql:
-					SqlProvider OleSql = new SqlProvider(ConnectionString);
+					SqlProvider Sql = new SqlProvider(ConnectionString);
 					QuerySql = GetDeleteSql(DataType, TableName, IsAnd, QueryStrings);
-					OleSql.RunText(QuerySql, out Value);
-					OleSql.Dispose();
+					Sql.RunText(QuerySql, out Value);
+					Sql.Dispose();
 					break;
 				default:
 					OleProvider Ole = new OleProvider(ConnectionString);
