@@ -583,11 +583,11 @@ namespace Sollevex.Data
 		private static string GetCountSql(ProviderType Type, string Name, System.Data.DataTable Schema, bool IsAnd, CHash Parameters)
 		{
 			string Where = string.Empty;
-			foreach (string j in Parameters.Keys)
+			foreach (string vName in Parameters.Keys)
 			{
-				if (ColumnIndexOf(Schema, j, true) != string.Empty)
+				if (ColumnIndexOf(Schema, vName, true) != string.Empty)
 				{
-					Where += (string.IsNullOrEmpty(Where) ? " Where " : IsAnd ? " And " : " Or ") + "[" + j + "]=@" + j;
+					Where += (string.IsNullOrEmpty(Where) ? " Where " : IsAnd ? " And " : " Or ") + "[" + vName + "]=@" + vName;
 				}
 			}
 			return "Select Count(*) From " + Name + Where;
@@ -647,13 +647,11 @@ namespace Sollevex.Data
 		{
 			Parameters = new System.Collections.ArrayList();
 			string Where = string.Empty, Order = string.Empty;
-			string vName;
 			bool vIsBlank;
 			if (Querys != null)
 			{
-				foreach (Object o in Querys.Keys)
+				foreach (string vName in Querys.Keys)
 				{
-					vName = (string)o;
 					if (ColumnIndexOf(Schema, vName, true) != string.Empty)
 					{
 						vIsBlank = false;
@@ -672,9 +670,8 @@ namespace Sollevex.Data
 			}
 			if (Orders != null)
 			{
-				foreach (Object o in Orders.Keys)
+				foreach (string vName in Orders.Keys)
 				{
-					vName = (string)o;
 					if (ColumnIndexOf(Schema, vName, true) != string.Empty)
 					{
 						Order += (string.IsNullOrEmpty(Order) ? " Order By " : ",") + " [" + vName + "] " + Orders[vName] + " ";
@@ -701,9 +698,8 @@ namespace Sollevex.Data
 			string Value = string.Empty, Param = string.Empty;
 			bool vIsBlank;
 			Object vEntity;
-			foreach (Object o in Record.Keys)
+			foreach (string vName in Record.Keys)
 			{
-				string vName = (string)o;
 				if (ColumnIndexOf(Schema, vName, true) != string.Empty)
 				{
 					if (!ColumnIsAutoIncrement(Schema, vName, true))
@@ -749,9 +745,8 @@ namespace Sollevex.Data
 			System.Collections.ArrayList SqlValue = new System.Collections.ArrayList();
 			bool vIsBlank;
 			Object vEntity;
-			foreach (Object o in Record.Keys)
+			foreach (string vName in Record.Keys)
 			{
-				string vName = (string)o;
 				if (ColumnIndexOf(Schema, vName, true) != string.Empty)
 				{
 					vIsBlank = false;
@@ -790,26 +785,22 @@ namespace Sollevex.Data
 			switch (Type)
 			{
 				case ProviderType.Sql:
-					foreach (object o in SqlValue)
+					foreach (System.Data.SqlClient.SqlParameter E in SqlValue)
 					{
-						System.Data.SqlClient.SqlParameter E = (System.Data.SqlClient.SqlParameter)o;
 						Parameters.Add(E);
 					}
-					foreach (object o in SqlWhere)
+					foreach (System.Data.SqlClient.SqlParameter E in SqlWhere)
 					{
-						System.Data.SqlClient.SqlParameter E = (System.Data.SqlClient.SqlParameter)o;
 						Parameters.Add(E);
 					}
 					break;
 				default:
-					foreach (object o in SqlValue)
+					foreach (System.Data.OleDb.OleDbParameter E in SqlValue)
 					{
-						System.Data.OleDb.OleDbParameter E = (System.Data.OleDb.OleDbParameter)o;
 						Parameters.Add(E);
 					}
-					foreach (object o in SqlWhere)
+					foreach (System.Data.OleDb.OleDbParameter E in SqlWhere)
 					{
-						System.Data.OleDb.OleDbParameter E = (System.Data.OleDb.OleDbParameter)o;
 						Parameters.Add(E);
 					}
 					break;
@@ -837,9 +828,8 @@ namespace Sollevex.Data
 			bool vIsBlank;
 			Object vEntity;
 			int j;
-			foreach (Object o in Record.Keys)
+			foreach (string vName in Record.Keys)
 			{
-				string vName = (string)o;
 				if (ColumnIndexOf(Schema, vName, true) != string.Empty)
 				{
 					vIsBlank = false;
@@ -891,9 +881,8 @@ namespace Sollevex.Data
 			Parameters = new System.Collections.ArrayList();
 			string Value = string.Empty;
 			bool vIsBlank;
-			foreach (Object o in Querys.Keys)
+			foreach (string vName in Querys.Keys)
 			{
-				string vName = (string)o;
 				if (ColumnIndexOf(Schema, vName, true) != string.Empty)
 				{
 					vIsBlank = false;
