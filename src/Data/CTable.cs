@@ -468,8 +468,7 @@ namespace Sollevex.Data
             foreach (CHash Hash in this._Rows)
             {
                 object NewData = ArrayType.InvokeMember(null, BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.CreateInstance, null, null, null);
-                FieldInfo[] Fields = ArrayType.GetFields();
-                foreach (FieldInfo Field in Fields)
+                foreach (FieldInfo Field in ArrayType.GetFields())
                 {
                     switch (Field.FieldType.FullName)
                     {

@@ -407,8 +407,7 @@ namespace Sollevex.Data
 				object iObject = ArrayType.InvokeMember(null, BindingFlags.DeclaredOnly |
 					BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance |
 					BindingFlags.CreateInstance, null, null, null);
-				FieldInfo[] iFields = ArrayType.GetFields();
-				foreach (FieldInfo iField in iFields)
+				foreach (FieldInfo iField in ArrayType.GetFields())
 				{
 					switch (iField.FieldType.FullName)
 					{
