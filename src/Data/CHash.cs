@@ -51,12 +51,12 @@ namespace Sollevex.Data
             }
         }
         /// <summary>
-        /// Copies the public fields of ComeType read from Object, leaving out values Base.IsNull
+        /// Copies the public fields of FromType read from Object, leaving out values Base.IsNull
         /// rejects.
         /// </summary>
-        public CHash(Type ComeType, Object Object)
+        public CHash(Type FromType, Object Object)
         {
-            foreach (FieldInfo Field in ComeType.GetFields())
+            foreach (FieldInfo Field in FromType.GetFields())
             {
                 if (!Base.IsNull(Field.GetValue(Object)))
                 {
@@ -150,30 +150,29 @@ namespace Sollevex.Data
         /// </summary>
         public object Transform(Type ToType)
         {
-            object NewHash = ToType.InvokeMember(null, BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.CreateInstance, null, null, null);
-            FieldInfo[] Fields = ToType.GetFields();
-            foreach (FieldInfo Field in Fields)
+            object NewObject = ToType.InvokeMember(null, BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.CreateInstance, null, null, null);
+            foreach (FieldInfo Field in ToType.GetFields())
             {
                 switch (Field.FieldType.FullName)
                 {
                     case "System.Int32":
-                        Field.SetValue(NewHash, Base.ToInt(this[Field.Name]));
+                        Field.SetValue(NewObject, Base.ToInt(this[Field.Name]));
                         break;
                     case "System.Int64":
-                        Field.SetValue(NewHash, Base.ToLong(this[Field.Name]));
+                        Field.SetValue(NewObject, Base.ToLong(this[Field.Name]));
                         break;
                     case "System.String":
-                        Field.SetValue(NewHash, Base.ToString(this[Field.Name]));
+                        Field.SetValue(NewObject, Base.ToString(this[Field.Name]));
                         break;
                     case "System.DateTime":
-                        Field.SetValue(NewHash, Base.ToDateTime(this[Field.Name]));
+                        Field.SetValue(NewObject, Base.ToDateTime(this[Field.Name]));
                         break;
                     case "System.Boolean":
-                        Field.SetValue(NewHash, Base.ToBool(this[Field.Name]));
+                        Field.SetValue(NewObject, Base.ToBool(this[Field.Name]));
                         break;
                 }
             }
-            return NewHash;
+            return NewObject;
         }
         /// <summary>
         /// Copies entries whose key starts with Prefix into Hash without the prefix. Replace strips

@@ -108,15 +108,14 @@ namespace Sollevex.Data
 			// Each Int32, Int64, String, DateTime or Boolean public field is filled from this
 			// record by its plain name; failing that, from the query values, then from the items,
 			// both read under the name prefixed with "_".
-			IHash ia = Current.Items;
-			IHash ib = Current.Querys;
+			IHash Items = Current.Items;
+			IHash Querys = Current.Querys;
 			// The type needs a constructor callable with no arguments; fields of any other type
 			// keep their default.
 			object result = ToType.InvokeMember(null, BindingFlags.DeclaredOnly|
 				BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance |
 				BindingFlags.CreateInstance, null, null, null);
-			FieldInfo[] fis = ToType.GetFields();
-			foreach(FieldInfo fi in fis)
+			foreach(FieldInfo fi in ToType.GetFields())
 			{
 				switch (fi.FieldType.FullName)
 				{
@@ -127,13 +126,13 @@ namespace Sollevex.Data
 						}
 						else
 						{
-							if (ib.ContainsKey("_" + fi.Name))
+							if (Querys.ContainsKey("_" + fi.Name))
 							{
-								fi.SetValue(result, Base.ToInt(ib["_" + fi.Name]));
+								fi.SetValue(result, Base.ToInt(Querys["_" + fi.Name]));
 							}
 							else
 							{
-								fi.SetValue(result, Base.ToInt(ia["_" + fi.Name]));
+								fi.SetValue(result, Base.ToInt(Items["_" + fi.Name]));
 							}
 						}
 						break;
@@ -144,13 +143,13 @@ namespace Sollevex.Data
 						}
 						else
 						{
-							if (ib.ContainsKey("_" + fi.Name))
+							if (Querys.ContainsKey("_" + fi.Name))
 							{
-								fi.SetValue(result, Base.ToLong(ib["_" + fi.Name]));
+								fi.SetValue(result, Base.ToLong(Querys["_" + fi.Name]));
 							}
 							else
 							{
-								fi.SetValue(result, Base.ToLong(ia["_" + fi.Name]));
+								fi.SetValue(result, Base.ToLong(Items["_" + fi.Name]));
 							}
 						}
 						break;
@@ -161,13 +160,13 @@ namespace Sollevex.Data
 						}
 						else
 						{
-							if (ib.ContainsKey("_" + fi.Name))
+							if (Querys.ContainsKey("_" + fi.Name))
 							{
-								fi.SetValue(result, Base.ToString(ib["_" + fi.Name]));
+								fi.SetValue(result, Base.ToString(Querys["_" + fi.Name]));
 							}
 							else
 							{
-								fi.SetValue(result, Base.ToString(ia["_" + fi.Name]));
+								fi.SetValue(result, Base.ToString(Items["_" + fi.Name]));
 							}
 						}
 						break;
@@ -178,13 +177,13 @@ namespace Sollevex.Data
 						}
 						else
 						{
-							if (ib.ContainsKey("_" + fi.Name))
+							if (Querys.ContainsKey("_" + fi.Name))
 							{
-								fi.SetValue(result, Base.ToDateTime(ib["_" + fi.Name]));
+								fi.SetValue(result, Base.ToDateTime(Querys["_" + fi.Name]));
 							}
 							else
 							{
-								fi.SetValue(result, Base.ToDateTime(ia["_" + fi.Name]));
+								fi.SetValue(result, Base.ToDateTime(Items["_" + fi.Name]));
 							}
 						}
 						break;
@@ -195,13 +194,13 @@ namespace Sollevex.Data
 						}
 						else
 						{
-							if (ib.ContainsKey("_" + fi.Name))
+							if (Querys.ContainsKey("_" + fi.Name))
 							{
-								fi.SetValue(result, Base.ToBool(ib["_" + fi.Name]));
+								fi.SetValue(result, Base.ToBool(Querys["_" + fi.Name]));
 							}
 							else
 							{
-								fi.SetValue(result, Base.ToBool(ia["_" + fi.Name]));
+								fi.SetValue(result, Base.ToBool(Items["_" + fi.Name]));
 							}
 						}
 						break;
