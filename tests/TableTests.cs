@@ -131,7 +131,7 @@ namespace Sollevex.Tests
             Table.ToPagesHTML(ITable.PageMode.Ajax, "", "<a href=\"{Url}\">{PageId}</a>", "<a href=\"{Url}\" {State}>N</a>", "..", "{PageId}", "[{PageId}]");
             Assert.Contains("<a href=\"/list.aspx?PageId=11\">11</a>", Table.PagesHTML);
             Assert.Contains("[12]", Table.PagesHTML);
-            Assert.Contains("<a {State}>N</a>".Replace("{State}", "disabled"), Table.PagesHTML);
+            Assert.Contains("<a disabled>N</a>", Table.PagesHTML);
             Table.ToPagesHTML(ITable.PageMode.Link, "PageId", null, null, null, null, null);
             Assert.Contains(Environment.NewLine + "11" + Environment.NewLine + "12" + Environment.NewLine, Table.PagesHTML);
         }
